@@ -272,7 +272,7 @@ namespace SmartView.CustomLogic
         [Handler(SubjectKey="OnOpen", ObserverGraphicObject = "Document", Description = "")]
         public void OnOpen(ILogicalUnit sender)
         {
-            SVApplications.Output("On open ScrRemoveUserTpl02");
+            SVApplications.Output("On open ScrChangeUserProfileTpl02");
             foreach(string userName in SVSecurity.AllUsers())
             {
                 this.ComboBox1.InsertItem(userName);
