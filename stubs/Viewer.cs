@@ -2,7 +2,6 @@
 // window, built from its .screen file, and joins the screen's logic to it.
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Garvolix.SmartView.LogicHelpers.Attributes;
