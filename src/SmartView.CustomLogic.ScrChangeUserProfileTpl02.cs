@@ -156,7 +156,7 @@ namespace SmartView.CustomLogic
                 {
                     split = screenTagExpr.Split('.');
                 }
-                string tempScreenTag = ((getScreenTag(split[0].Replace('#'.ToString(), "")))._Name.Split('/')).Last();
+                string tempScreenTag = getScreenTag(split[0].Replace("#", ""))._Name.Split('/').Last();
                 
                 if(split.Length > 1)
                 {
